@@ -697,7 +697,7 @@ public class GameController: MonoBehaviour
      * Handling level item consumption and save inventory
      */
     public void ConsumeGameItem(ItemHandler item){
-		this._levelCtrl.SetItemConsumed(item.editorItemTypeIndex,true);
+		this._levelCtrl.SetItemConsumed(item.itemArrayIndex,true);
 		currentScore += item.scoreValue;
 		// Items may carry negative score, but the turn score never drops below zero.
 		if(currentScore<0) currentScore = 0;
@@ -744,7 +744,7 @@ public class GameController: MonoBehaviour
 			this.turnStartTime = Time.time;
 		}
 		else{
-			StartCoroutine(LevelTimeCountDownName,_levelCtrl.timeLimit);
+			StartCoroutine(LevelTimeCountDownName);
 		}
 		
     	StartCoroutine(BirdLauncherName);

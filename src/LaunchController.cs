@@ -231,7 +231,7 @@ public class LaunchController : MonoBehaviour
 	public void OnExitButtonPressed()
 	{
 		Debug.Log("User pressed exit/escape and accepted prompt on main panel, exiting...");
-		Camera.current.enabled = false;
+		Camera.main.enabled = false;
 		Application.Quit();
 	}
 	

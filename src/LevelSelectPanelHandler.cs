@@ -127,7 +127,7 @@ public class LevelSelectPanelHandler : MonoBehaviour {
 	}
 	
 	public void OnLockedLevelButtonPressed() {
-    gameCtrl.SendMessage("OpenAppStoreURL");
+    gameCtrl.SendMessage("OnGuiGetFullVersionPressed");
 	}
 	
 	public void OnEscapePressed () {

@@ -16,10 +16,10 @@ public class XMLParser
 {
     /// <summary>
     /// Spaces inside quoted values become this character before splitting on spaces, and are turned
-    /// back into spaces when each attribute is read. A literal underscore in a value therefore also
-    /// comes back as a space.
+    /// back into spaces when each attribute is read. A control character is used, so that no typed
+    /// character (such as an underscore in a player name) comes back as a space.
     /// </summary>
-    private const char spaceProtector = '_';
+    private const char spaceProtector = '\u001F';
 
     public XMLParser()
     {

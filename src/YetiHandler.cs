@@ -38,10 +38,9 @@ public class YetiHandler : MonoBehaviour
     public float hitRangeHalf = 0.08f;
     /// <summary>
     /// A hit is scored PERFECT when the result is above the first entry, so the entries work as
-    /// descending cut-offs. With the default ascending values, any result above 0.1 counts as
-    /// PERFECT.
+    /// descending cut-offs: PERFECT above 0.3, OKAY above 0.2, PRETTY BAD above 0.1.
     /// </summary>
-    public float[] hitThresholds = new float[] { 0.1f, 0.2f, 0.3f };
+    public float[] hitThresholds = new float[] { 0.3f, 0.2f, 0.1f };
     public float launchRandom = 10.0f;
     public float clubSwingDelay = 0.01f;
 
