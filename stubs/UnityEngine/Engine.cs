@@ -458,6 +458,9 @@ namespace UnityEngine
 
 		static void RunCoroutines()
 		{
+			// While a web request is in flight, frames run at the player's real speed.
+			if (coroutines.Exists(c => !c.done && c.waitingOn is WWW && !((WWW)c.waitingOn).isDone))
+				System.Threading.Thread.Sleep((int)(FrameTime * 1000f));
 			foreach (Coroutine co in coroutines.ToArray())
 			{
 				if (co.done) continue;
