@@ -151,11 +151,17 @@ public class Host
 				continue;
 			}
 			else if (text != null && !text.IsHidden() && text.Text != "")
-				sb.Append(indent).Append("text ").Append(go.name).Append(" \"").Append(Flat(text.Text)).Append("\"\n");
+				sb.Append(indent).Append("text ").Append(go.name).Append(" \"").Append(Flat(text.Text)).Append('"').Append(Tint(text.Color)).Append('\n');
 			else if (sprite != null && go.GetComponent<Renderer>() != null && go.GetComponent<Renderer>().enabled)
 				sb.Append(indent).Append("sprite ").Append(go.name).Append(sprite.color.a < 1f ? " (dimmed)" : "").Append('\n');
 			GuiItems(c, sb, indent);
 		}
+	}
+
+	// the HUD's warning and success colours
+	static string Tint(Color c)
+	{
+		return c == Color.red ? " (red)" : c == Color.green ? " (green)" : "";
 	}
 
 	static string Kind(AutoSpriteControlBase c)
