@@ -41,11 +41,11 @@ namespace UnityEngine
 			AddForce(new Vector3(x, y, z), mode);
 		}
 
-		// Like PhysX's putToSleep: velocity and pending forces are cleared.
+		// A sleeping body stays where it is, keeping its velocity, until something wakes it.
 		public void Sleep()
 		{
 			_sleeping = true;
-			_velocity = _accel = _deltaV = Vector3.zero;
+			_accel = _deltaV = Vector3.zero;
 		}
 
 		public void WakeUp() { _sleeping = false; }
