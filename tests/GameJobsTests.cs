@@ -199,6 +199,37 @@ namespace Game.Tests
 			Assert.Equal(clock, Play.Gc.gameGui.guiTimeText.Text);
 		}
 
+		// Job 14, the other items of the level: a balloon pops and drops its cargo, an energizer and
+		// a bear trap push, an ice platform bounces, a blocker crashes.
+		[Fact]
+		public void BalloonsEnergizersTrapsIcePlatformsAndBlockersActOnThePenguin()
+		{
+			Host h = Play.Game(100);
+			Play.Start(h, Play.Rescue);
+			Play.Launch(h);
+			Rigidbody rb = Play.Pingu.rigidbody;
+			Func<string, float, string> meet = (item, x) => {
+				Play.Until(h, () => Engine.SceneObjects.Any(o => o.name == item && Math.Abs(o.transform.position.x - x) < 0.01f), 10f);
+				return Play.FlyInto(h, item, x);
+			};
+			meet("Balloon(Clone)", 25f);
+			GameObject cargo = Engine.SceneObjects.First(o => o.name == "Cargo");
+			Assert.NotNull(cargo.GetComponent<Rigidbody>());							// released: it falls
+
+			Vector3 v = rb.velocity;
+			meet("Energizer(Clone)", 30f);
+			Assert.True(rb.velocity.y > v.y + 0.5f, "energizer push " + v + " -> " + rb.velocity);
+			meet("IcePlatform(Clone)", 40f);
+			Assert.True(rb.velocity.y > 3f, "ice platform bounce " + rb.velocity);
+			meet("Blocker(Clone)", 48f);
+			Assert.Equal(PinguHandler.stateTag.Uncontrolled, Play.Pingu.state);
+			v = rb.velocity;
+			meet("BearTrap(Clone)", 35f);
+			Assert.Equal(-Math.Sign(v.y), Math.Sign(rb.velocity.y));					// pushed against its way
+			Assert.Null(cargo.GetComponent<Rigidbody>());								// and landed
+			Assert.Equal(0.14f, cargo.transform.position.y, 3);
+		}
+
 		// Job 15
 		[Fact]
 		public void LandingAFinishedLevelShowsTheResultAndItsButtonsWork()
@@ -332,6 +363,9 @@ namespace Game.Tests
 			Assert.True(warned);
 			Assert.Equal("TIME OUT!!!", clock.Text);
 			Assert.Equal(PinguHandler.stateTag.Uncontrolled, Play.Pingu.state);
+			// set loose it crashes, unless a bird bounces it back into flight: one meets it low
+			Play.Until(h, () => Play.Pingu.transform.position.y < 0.4f);
+			((BirdHandler)UnityEngine.Object.FindObjectOfType(typeof(BirdHandler))).transform.position = Play.Pingu.transform.position;
 			Play.Finish(h);
 			Assert.Contains("Time Out... / Hurry Up!", h.Look());
 		}
