@@ -22,13 +22,11 @@ namespace UnityEngine
 		[System.NonSerialized] float _lastRealtime;
 		[System.NonSerialized] int _lastFrame = -10;
 		[System.NonSerialized] string _lastOneShot;
-		[System.NonSerialized] int _oneShotCount;
 
 		public bool isPlaying { get { return _playing && !_paused; } }
 
-		// Host-facing: the clip of the last PlayOneShot and how many one-shots were played.
+		// Host-facing: the clip of the last PlayOneShot.
 		public string lastOneShot { get { return _lastOneShot; } }
-		public int oneShotCount { get { return _oneShotCount; } }
 
 		internal override void EngineAwake()
 		{
@@ -59,7 +57,6 @@ namespace UnityEngine
 		{
 			if (clip == null) return;
 			_lastOneShot = clip.name;
-			_oneShotCount++;
 		}
 
 		internal override void EngineUpdate()

@@ -6,7 +6,6 @@ namespace UnityEngine
 	{
 		public float mass = 1f;
 		public float drag = 0f;
-		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic = false;
 		public RigidbodyConstraints constraints = RigidbodyConstraints.None;

@@ -56,18 +56,6 @@ namespace UnityEngine
 			return d;
 		}
 
-		public static float MoveTowards(float current, float target, float maxDelta)
-		{
-			if (Math.Abs(target - current) <= maxDelta) return target;
-			return current + Sign(target - current) * maxDelta;
-		}
-
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
-		}
 
 		public static bool Approximately(float a, float b)
 		{
