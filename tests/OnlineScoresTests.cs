@@ -42,13 +42,19 @@ namespace Game.Tests
 			new GameScore(2).AddResult(levelScore);
 		}
 
-		static string OnlineList(Host host)
+		// Presses ONLINE on the high-score panel and waits for the answer; returns the screen.
+		static string Online(Host host)
 		{
-			host.Run("press HighScoresButton");
 			host.Run("press OnlineButton");
 			string screen = host.Look();
 			for (int i = 0; i < 100 && screen.Contains("Connecting..."); i++) { host.Run("wait 0.1"); screen = host.Look(); }
 			return screen;
+		}
+
+		static string OnlineList(Host host)
+		{
+			host.Run("press HighScoresButton");
+			return Online(host);
 		}
 
 		[Fact]
@@ -76,9 +82,7 @@ namespace Game.Tests
 
 				server.Kill();
 				server.WaitForExit();
-				host.Run("press OnlineButton");
-				string failed = host.Look();
-				for (int i = 0; i < 100 && failed.Contains("Connecting..."); i++) { host.Run("wait 0.1"); failed = host.Look(); }
+				string failed = Online(host);
 				Assert.Contains("Online request failed", failed);
 				host.Run("press QuitButton");
 				Assert.Contains("panel MainMenuPanel", host.Look());
