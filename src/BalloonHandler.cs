@@ -28,17 +28,16 @@ public class BalloonHandler : MonoBehaviour
 	    spriteAnim = GetComponent<exSpriteAnimation>();
 	    homePosition = transform.position;
 
-        // Without cargo the balloon is released at once, but Reset just below clears noCargo
-        // again, which ends the checker loop at its next pass.
         if (cargoItem) {
             noCargo = false;
             cargoHookedPosition = cargoItem.transform.localPosition;
         }
-        else {
-            OnCargoReleased();
-        }
 
         this.Reset();
+        // Without cargo the balloon is released at once, after Reset has set it at home.
+        if (!cargoItem) {
+            OnCargoReleased();
+        }
 	}
 	
 	public void Reset()
@@ -77,14 +76,14 @@ public class BalloonHandler : MonoBehaviour
             if (spriteAnim) {
                 spriteAnim.PlayDefault();
             }
-            if (!cargoItem.isConsumed) {
+            if (cargoItem && !cargoItem.isConsumed) {
 	            CargoHandler cargoCtrl = cargoItem.GetComponent<CargoHandler>();
 	            if (cargoCtrl) {
 	                cargoCtrl.Release();
 	            }
             }
             // Unhooks the cargo so it no longer follows the balloon.
-            cargoItem.transform.parent = transform.parent;
+            if (cargoItem) cargoItem.transform.parent = transform.parent;
         }
         else {
             if (spriteAnim) {

@@ -228,6 +228,18 @@ namespace Game.Tests
 			Assert.Equal(-Math.Sign(v.y), Math.Sign(rb.velocity.y));					// pushed against its way
 			Assert.Null(cargo.GetComponent<Rigidbody>());								// and landed
 			Assert.Equal(0.14f, cargo.transform.position.y, 3);
+
+			// A balloon with no cargo floats off at once and pops when met.
+			ItemHandler bare = UnityEngine.Object.Instantiate(Play.Gc.levelCtrl.itemPrefabs[3]) as ItemHandler;
+			BalloonHandler bareCtrl = bare.GetComponent<BalloonHandler>();
+			UnityEngine.Object.Destroy(bareCtrl.cargoItem.gameObject);
+			bareCtrl.cargoItem = null;
+			bare.isConsumeable = true;
+			float y0 = bare.transform.position.y;
+			h.Run("wait 0.5");
+			Assert.True(bare.transform.position.y > y0 + 0.1f, "the bare balloon stays at " + bare.transform.position);
+			bare.Consume();
+			Assert.True(bare.isConsumed);
 		}
 
 		// Job 15
