@@ -102,9 +102,8 @@ public class YetiHandler : MonoBehaviour
         string announce = "Missed !";
         int soundIdx = (int)soundTags.Missed;
 
-        // This reads hitPoint directly, so unlike Start it requires hitPoint to be assigned. It
-        // also requires ammo to be set.
-        hitHeight = hitPoint.transform.position.y;
+        // Without a hit point the height taken at Start stays. This requires ammo to be set.
+        if (hitPoint) hitHeight = hitPoint.position.y;
         float delta = ammo.transform.position.y - hitHeight;
 
         _lastHitResult = 0;
@@ -137,6 +136,10 @@ public class YetiHandler : MonoBehaviour
         {
             audio.PlayOneShot(sounds[(int)soundTags.HitBad]);
             announce = "PRETTY BAD";
+        }
+        else
+        {
+            audio.PlayOneShot(sounds[soundIdx]);
         }
 
         if (_lastHitResult > 0)

@@ -427,11 +427,12 @@ namespace Game.Tests
 		}
 
 		// The yeti grades the hit by the penguin's offset from the hit point (half range 0.25 here):
-		// 0.75 of it is OKAY, 0.85 PRETTY BAD (the mended descending default thresholds).
+		// 0.75 of it is OKAY, 0.85 PRETTY BAD (the mended descending default thresholds), none of it PERFECT.
 		[Theory]
-		[InlineData(0.1875f, "yeti_hit_ok")]
-		[InlineData(-0.2125f, "yeti_hit_bad")]
-		public void YetiGradesTheHitByTheOffset(float offset, string sound)
+		[InlineData(0.1875f, "yeti_hit_ok", false)]
+		[InlineData(-0.2125f, "yeti_hit_bad", false)]
+		[InlineData(0f, "yeti_hit_perfect", true)]					// no hit point: the height taken at Start
+		public void YetiGradesTheHitByTheOffset(float offset, string sound, bool noHitPoint)
 		{
 			Host h = Play.Game();
 			Play.Start(h, Play.Classic);
@@ -441,7 +442,9 @@ namespace Game.Tests
 			Rigidbody rb = Play.Pingu.rigidbody;
 			rb.useGravity = false;
 			rb.velocity = Vector3.zero;
-			Play.Pingu.transform.position = Play.Yeti.hitPoint.position + new Vector3(0f, offset, 0f);
+			Vector3 hit = Play.Yeti.hitPoint.position;
+			if (noHitPoint) Play.Yeti.hitPoint = null;
+			Play.Pingu.transform.position = hit + new Vector3(0f, offset, 0f);
 			Play.Until(h, () => Play.Gc.gameState != S.PinguFalling, 0.5f);
 			Assert.Equal(sound, Play.Yeti.audio.lastOneShot);
 			Assert.Equal(S.PinguFlying, Play.Gc.gameState);
