@@ -99,7 +99,7 @@ public class GameScore
                 case RuntimePlatform.WindowsPlayer : return "WindowsDesktop";
                 case RuntimePlatform.Android: return "Android";
                 case RuntimePlatform.FlashPlayer : return "Flash";
-                case RuntimePlatform.IPhonePlayer : return DeviceName[NonAppleDeviceIndex];
+                case RuntimePlatform.IPhonePlayer : return DeviceName[0];
                 case RuntimePlatform.OSXPlayer : return "OSXDesktop";
                 case RuntimePlatform.OSXWebPlayer : return "OSXPlugin";
                 case RuntimePlatform.WindowsWebPlayer : return "WindowsPlugin";
@@ -309,6 +309,8 @@ public class GameScore
                 PlayerPrefs.Save();
                 // new playerName means new user...
                 current.Reset();
+                GameScore.ClearLevelHighscores(_levelHighScores, _levelHighScores.Count);
+                FetchLocal();
             }
         }
     }
@@ -450,7 +452,7 @@ public class GameScore
     {
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
-            int scorecode = current.playerName[score%current.playerName.Length] * score;
+            int scorecode = (current.playerName.Length > 0) ? current.playerName[score%current.playerName.Length] * score : 0;
             string levelScoresCSV = this.UserLevelHighScoresToCSV(_levelHighScores);
             
             string req = string.Format(scoreURLFormat,
@@ -548,6 +550,7 @@ public class GameScore
                 Debug.Log("GameScore/WebRequest: " + _lastConnectResult);
             }
         }
+        else _lastConnectFailed = true;
         webRequest = null;        
         yield return null;
     }

@@ -80,6 +80,10 @@ namespace Game.Tests
 				Assert.Contains("TOP 2", ann);
 				Assert.Contains("Your rank: 2", ann);
 
+				// An empty stored name still asks the server (not ranked) instead of failing silently.
+				(UnityEngine.Object.FindObjectOfType(typeof(LaunchController)) as LaunchController).launchScore.playerName = "";
+				Assert.Contains("You are not ranked yet", Online(host));
+
 				server.Kill();
 				server.WaitForExit();
 				string failed = Online(host);

@@ -99,6 +99,10 @@ namespace Game.Tests
 			Assert.Equal("A name far longer th", new GameScore(2).playerName);
 
 			gs.AddResult(300);
+			gs.playerName = "Bob";
+			Assert.Equal(0, gs.scoreTotal);						// a new name starts from its own level scores
+			gs.playerName = "A name far longer than twenty";
+			Assert.Equal(300, gs.scoreTotal);
 			gs.playerName = "DeleteLocalScores";
 			Assert.Equal(GameScore.DefaultName, gs.playerName);
 			Assert.Empty(Entries(gs, "A name far longer th"));
