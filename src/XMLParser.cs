@@ -139,12 +139,11 @@ public class XMLParser
             groupindex = xmlstring.IndexOf(attribute + "=\"", groupindex);
             if (groupindex > -1)
             {
-                // Moves past the attribute name, '=' and the opening quote. The closing search
-                // starts one further on, so a value must be at least one character long to be
-                // found.
+                // Moves past the attribute name, '=' and the opening quote; an empty value gives
+                // an empty string.
                 groupindex += attribute.Length + 2;
-                int closingindex = xmlstring.IndexOf("\"", groupindex + 1);
-                if (closingindex > groupindex)
+                int closingindex = xmlstring.IndexOf("\"", groupindex);
+                if (closingindex >= groupindex)
                 {
                     return xmlstring.Substring(groupindex, (closingindex - groupindex));
                 }
@@ -224,15 +223,14 @@ public class XMLParser
 
     private string RemoveXMLDoctypeTag(string xmlstring)
     {
-        int headingindex = xmlstring.IndexOf(">");
         int doctypeindex = xmlstring.IndexOf("<!DOCTYPE");
-        // This keeps only the text between the first '>' and "<!DOCTYPE" and drops everything from
-        // the doctype onward. Input with no doctype passes through unchanged.
-        if (headingindex > -1 && doctypeindex > headingindex)
+        int headingindex = xmlstring.IndexOf(">", Math.Max(doctypeindex, 0));
+        // Cuts the doctype tag, up to its '>', and keeps the text before and after it. Input with
+        // no doctype passes through unchanged.
+        if (doctypeindex > -1 && headingindex > doctypeindex)
         {
             int valuestart = (headingindex + 1);
-            int valuelength = (doctypeindex - valuestart);
-            xmlstring = xmlstring.Substring(valuestart, valuelength);
+            xmlstring = xmlstring.Substring(0, doctypeindex) + xmlstring.Substring(valuestart);
         }
         return xmlstring;
     }

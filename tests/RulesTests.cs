@@ -141,6 +141,8 @@ namespace Game.Tests
 			Assert.Equal(new[] { 7, 3, 1 }, back.Select(e => e.gamesPlayed));
 			Assert.Equal(list[0].playedWhen, back[0].playedWhen);
 			Assert.Equal("11", XMLParser.GetGroupAttribute(xml, "topscore", "baserank"));
+			string doc = "<?xml version=\"1.0\"?>\n<!-- scores -->\n<!DOCTYPE lists>\n<lists>" + xml + "</lists>";
+			Assert.Equal(3, new XMLParser().ParseString(doc, "topscore", "player").Length);	// the doctype is cut, not the rest
 
 			ScoreList small = new ScoreList(2);
 			small.Fill(parsed);
