@@ -82,10 +82,9 @@ public class LevelHandler : MonoBehaviour
 					if ((textLine = reader.ReadLine()) != null)
 					{
 						string[] condTokens = textLine.Split(LevelHandler.descriptionSeparator);
-						// A condition line with fewer than four fields makes the indexing throw
-						// rather than return null; the && chain stops at the first parse that
-						// fails.
-						if (int.TryParse(condTokens[0], NumberStyles.Any, CultureInfo.InvariantCulture, out levelInfo.pingusToPick) 
+						// A condition line with fewer than four fields returns null; the && chain
+						// stops at the first parse that fails.
+						if (condTokens.Length >= 4 && int.TryParse(condTokens[0], NumberStyles.Any, CultureInfo.InvariantCulture, out levelInfo.pingusToPick) 
 						&& int.TryParse(condTokens[1], NumberStyles.Any, CultureInfo.InvariantCulture, out levelInfo.coinsToPick) 
 						&& int.TryParse(condTokens[2], NumberStyles.Any, CultureInfo.InvariantCulture, out levelInfo.treasuresToPick) 
 						&& int.TryParse(condTokens[3], NumberStyles.Any, CultureInfo.InvariantCulture, out levelInfo.timeLimit) 
@@ -124,7 +123,7 @@ public class LevelHandler : MonoBehaviour
 					else
 					{
 						string[] condTokens = textLine.Split(LevelHandler.descriptionSeparator);
-						if (int.TryParse(condTokens[0], NumberStyles.Any, CultureInfo.InvariantCulture, out _levelInfo.pingusToPick) 
+						if (condTokens.Length >= 4 && int.TryParse(condTokens[0], NumberStyles.Any, CultureInfo.InvariantCulture, out _levelInfo.pingusToPick) 
 						&& int.TryParse(condTokens[1], NumberStyles.Any, CultureInfo.InvariantCulture, out _levelInfo.coinsToPick) 
 						&& int.TryParse(condTokens[2], NumberStyles.Any, CultureInfo.InvariantCulture, out _levelInfo.treasuresToPick) 
 						&& int.TryParse(condTokens[3], NumberStyles.Any, CultureInfo.InvariantCulture, out _levelInfo.timeLimit) 
@@ -186,14 +185,16 @@ public class LevelHandler : MonoBehaviour
 								else
 								{	
 									Debug.Log("LevelCreation: error in level-description, line #" + (j + 1));
+									break;
 								}
 							}
+							System.Array.Resize(ref _items, j);
 							//fix distance for infinite loop 
 							if (j > 0) 
 							{
 								// The gap added when looping is the last item's distance spread
 								// over the item count: for example, a distance of 400 with 20
-								// items gives 20. This throws if the last slot is null.
+								// items gives 20.
 								_maxDistanceDelta = _items[j - 1].positionAtDistance / _levelInfo.itemCount;
 							}
 						}
@@ -365,8 +366,8 @@ public class LevelHandler : MonoBehaviour
 		else if (AutoLoop && _items.Length > 0)
 		{	//let loop iterate 
 			_distanceOffset += (_items[_iterator - 1].positionAtDistance + _maxDistanceDelta);
-			_iterator = 0;
-			return _items[_iterator];
+			_iterator = 1;
+			return _items[_iterator - 1];
 		}
 		return null;
 	}

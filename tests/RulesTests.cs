@@ -218,9 +218,10 @@ namespace Game.Tests
 		{
 			LevelHandler lh = MakeHandler();
 			lh.AutoLoop = true;
-			LevelHandler.Item first = lh.NextItem();
-			lh.NextItem(); lh.NextItem();
+			LevelHandler.Item first = lh.NextItem(), second = lh.NextItem();
+			lh.NextItem();
 			Assert.Same(first, lh.NextItem());
+			Assert.Same(second, lh.NextItem());
 			Assert.Equal(40f + 40f / 3f, lh.distanceOffset, 4);	// past the last item plus one delta
 
 			lh.Rewind();
