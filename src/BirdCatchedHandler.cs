@@ -71,7 +71,7 @@ public class BirdCatchedHandler : MonoBehaviour
 				if (!audio.isPlaying) {
 					audio.Play();
 				}
-				rigidbody.AddForce(downForce * Time.deltaTime, ForceMode.Force);
+				rigidbody.AddForce(downForce * Time.deltaTime, ForceMode.VelocityChange);
 				birdCtrl.speed *= 1f - Time.deltaTime;
 			}
 			// Climbing costs speed and sinking gains it: 2.8 times vertical velocity per second.

@@ -144,8 +144,8 @@ public class BirdHandler : MonoBehaviour
         }
         // Replaces any existing force so the net upward pull is exactly 0.1 times gravity.
         Destroy(GetComponent<ConstantForce>());
-        gameObject.AddComponent<ConstantForce>();
-        gameObject.constantForce.force = -Physics.gravity * 1.1f;
+        ConstantForce lift = gameObject.AddComponent<ConstantForce>();
+        lift.force = -Physics.gravity * 1.1f;
         rigidbody.AddForce(Vector3.up * 1.5f, ForceMode.Impulse);
         speed *= catchSpeedUp;
     }
@@ -172,6 +172,7 @@ public class BirdHandler : MonoBehaviour
 			pingu.transform.parent = transform;
 			this.birdCatchedCtrl = gameObject.AddComponent<BirdCatchedHandler>();
 			this.birdCatchedCtrl.weight = this.baseWeight;
+			this.birdCatchedCtrl.rigidbody.mass = this.baseWeight;
 			// tmpVec3 still holds the last position computed by Reposition, so the impulse is 3
 			// times that vector.
 			this.birdCatchedCtrl.rigidbody.AddForce(this.tmpVec3 * 3f, ForceMode.Impulse);

@@ -49,7 +49,7 @@ public class DistancePostHandler : MonoBehaviour {
     public float distance {
         set {
             //distance is shown by color... color gradient lowColor
-            bubbleSprite.color = (value < midValue) ? Color.Lerp(lowColor, midColor, (value-lowValue)/(highValue-lowValue)) : Color.Lerp(midColor, highColor, (value-lowValue)/(highValue-lowValue));
+            bubbleSprite.color = (value < midValue) ? Color.Lerp(lowColor, midColor, (value-lowValue)/(midValue-lowValue)) : Color.Lerp(midColor, highColor, (value-midValue)/(highValue-midValue));
             label.SetCharacterSize(distanceTextSize);
             label.Text = value.ToString("F1");
             
