@@ -82,7 +82,6 @@ public class GameScore
         "iPhone4S",                     // iPhone 4S
         "NonAppleDevice"                // Whatever other Platform
     };
-    private static readonly int NonAppleDeviceIndex = DeviceName.Length - 1;
 
     // return device description
     public string deviceType
