@@ -229,7 +229,7 @@ namespace Game.Tests
 			Assert.Null(cargo.GetComponent<Rigidbody>());								// and landed
 			Assert.Equal(0.14f, cargo.transform.position.y, 3);
 
-			// A balloon with no cargo floats off at once and pops when met.
+			// A balloon with no cargo floats off at once and pops when consumed.
 			ItemHandler bare = UnityEngine.Object.Instantiate(Play.Gc.levelCtrl.itemPrefabs[3]) as ItemHandler;
 			BalloonHandler bareCtrl = bare.GetComponent<BalloonHandler>();
 			UnityEngine.Object.Destroy(bareCtrl.cargoItem.gameObject);
@@ -427,7 +427,7 @@ namespace Game.Tests
 		}
 
 		// The yeti grades the hit by the penguin's offset from the hit point (half range 0.25 here):
-		// 0.75 of it is OKAY, 0.85 PRETTY BAD (the mended descending default thresholds), none of it PERFECT.
+		// 0.75 of it is OKAY, 0.85 PRETTY BAD (the mended descending default thresholds), no offset PERFECT.
 		[Theory]
 		[InlineData(0.1875f, "yeti_hit_ok", false)]
 		[InlineData(-0.2125f, "yeti_hit_bad", false)]
