@@ -47,7 +47,7 @@ public class CargoHandler : MonoBehaviour {
 	}
 	
 	private void PlayAnimationClip(animTag tag) {
-		if ((bool)spriteAnim) {
+		if (spriteAnim) {
 			spriteAnim.Play(spriteAnim.animations[(int)tag].name);
 		}
 	}

@@ -194,7 +194,7 @@ public class GameController: MonoBehaviour
 			else{
 				Time.fixedDeltaTime = defaultFixedDeltaTime;
 				Time.timeScale = 1;
-				(pingu as PinguHandler).rigidbody.velocity = pinguRBVelocityStore;
+				pingu.rigidbody.velocity = pinguRBVelocityStore;
 				this.audio.volume = 1f;
 			}
 		}
@@ -665,7 +665,7 @@ public class GameController: MonoBehaviour
 		gameGui.countDown = -_levelCtrl.timeLimit;
 		
 		// Quarter period over the grace time: with the default 3 s this is about 0.524 per second.
-		energyRecoveryGraceMagic = (float)(Mathf.PI*0.5f) / energyRecoveryGraceTime;
+		energyRecoveryGraceMagic = Mathf.PI*0.5f / energyRecoveryGraceTime;
 		
 		this.audio.Play();
 		_gameCam.StartIntro();
