@@ -386,7 +386,7 @@ public class GameController: MonoBehaviour
         this.itemsRBLayer = LayerMask.NameToLayer("ItemsRB");
         
 		// Routine assignments
-		_eternalFlame.musicEnabled = PlayerPrefs.GetInt("MusicEnabled",1)==1;
+		_eternalFlame.musicEnabled = PlayerPrefs.GetInt(PersistenceHandler.prefsKeyMusicEnabled,1)==1;
 		
         // The score keeps one slot per level known to the persistence handler.
         this._gameScore = new GameScore(_eternalFlame.levelCount);

@@ -251,7 +251,7 @@ public class LaunchController : MonoBehaviour
 		}
 
 		// The setting is written out at once so it survives a quit without a normal shutdown.
-		PlayerPrefs.SetInt("MusicEnabled", eternalFlame.musicEnabled ? 1 : 0);
+		PlayerPrefs.SetInt(PersistenceHandler.prefsKeyMusicEnabled, eternalFlame.musicEnabled ? 1 : 0);
 		PlayerPrefs.Save();
 	}
 	
