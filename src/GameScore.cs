@@ -390,7 +390,7 @@ public class GameScore
 
     public string DumpOnlineString()
     {
-        return _scoresOnline.ToXML("topscore");
+        return _scoresOnline.ToXML(XMLTags.xmlNameTopScores);
     }
 
     public void DumpOnline()
@@ -485,17 +485,17 @@ public class GameScore
                         try
                         {
                             Dictionary<string, string>[] onlineparse =
-                                scoreParser.ParseString(onlineXml, "scorelist", "player");
+                                scoreParser.ParseString(onlineXml, XMLTags.xmlNameScores, XMLTags.xmlNamePlayer);
 
                             if (onlineparse != null)
                             {
                                 _scoresOnline.Clear();
                                 _scoresOnline.Fill(onlineparse);
-                                string tmp = XMLParser.GetGroupAttribute(onlineXml, "scorelist", "baserank");
+                                string tmp = XMLParser.GetGroupAttribute(onlineXml, XMLTags.xmlNameScores, XMLTags.xmlAttributeBaseRank);
                                 if (!string.IsNullOrEmpty(tmp))
                                     _scoresOnline.baseRank = Int32.Parse(tmp, CultureInfo.InvariantCulture);
                                 else _scoresOnline.baseRank = 1;
-                                tmp = XMLParser.GetGroupAttribute(onlineXml, "scorelist", "playerrank");
+                                tmp = XMLParser.GetGroupAttribute(onlineXml, XMLTags.xmlNameScores, XMLTags.xmlAttributePlayerRank);
                                 if (!string.IsNullOrEmpty(tmp))
                                     _scoresOnlinePlayerRank = Int32.Parse(tmp, CultureInfo.InvariantCulture);
                                 else _scoresOnlinePlayerRank = -1;
@@ -504,17 +504,17 @@ public class GameScore
                             onlineparse = null;
 
                             // TopScores
-                            onlineparse = scoreParser.ParseString(onlineXml, "topscore", "player");
+                            onlineparse = scoreParser.ParseString(onlineXml, XMLTags.xmlNameTopScores, XMLTags.xmlNamePlayer);
 
                             if (onlineparse != null)
                             {
                                 _scoresOnlineTop.Clear();
                                 _scoresOnlineTop.Fill(onlineparse);
-                                string tmp = XMLParser.GetGroupAttribute(onlineXml, "topscore", "baserank");
+                                string tmp = XMLParser.GetGroupAttribute(onlineXml, XMLTags.xmlNameTopScores, XMLTags.xmlAttributeBaseRank);
                                 if (!string.IsNullOrEmpty(tmp))
                                     _scoresOnlineTop.baseRank = Int32.Parse(tmp, CultureInfo.InvariantCulture);
                                 else _scoresOnlineTop.baseRank = 1;
-                                tmp = XMLParser.GetGroupAttribute(onlineXml, "topscore", "playerrank");
+                                tmp = XMLParser.GetGroupAttribute(onlineXml, XMLTags.xmlNameTopScores, XMLTags.xmlAttributePlayerRank);
                                 if (!string.IsNullOrEmpty(tmp))
                                     _scoresOnlineTopPlayerRank = Int32.Parse(tmp, CultureInfo.InvariantCulture);
                                 else _scoresOnlineTopPlayerRank = -1;
@@ -607,7 +607,7 @@ public class GameScore
         }
 
         // get previously stored scores from player prefs and parse the loaded xml into a dictionary
-        Dictionary<string, string>[] localparse = scoreParser.ParseString(localxml, "topscore", "player");
+        Dictionary<string, string>[] localparse = scoreParser.ParseString(localxml, XMLTags.xmlNameTopScores, XMLTags.xmlNamePlayer);
 
         // clear local score list and use it to store the values from dictionary
         _scoresLocal.Clear();
@@ -626,7 +626,7 @@ public class GameScore
     private void PutLocal()
     {
         PlayerPrefs.SetString(
-            prefsKeyLocalScores, _scoresLocal.ToXML("topscore")
+            prefsKeyLocalScores, _scoresLocal.ToXML(XMLTags.xmlNameTopScores)
         );
         WriteUserLevelHighScores(current.playerName, _levelHighScores);
 
@@ -685,7 +685,7 @@ public class GameScore
 
     private string DumpLocalString()
     {
-        return _scoresLocal.ToXML("topscore");
+        return _scoresLocal.ToXML(XMLTags.xmlNameTopScores);
     }
 
     private void DumpLocal()
