@@ -110,13 +110,13 @@ public class XMLParser
             string[] valuestringarr = valuestr.Split(" "[0]);
             for (int i = 0; i < valuestringarr.Length; i++)
             {
-                string item = valuestringarr[i].ToString();
+                string item = valuestringarr[i];
                 item = item.Replace(spaceProtector, ' ');
                 if (item != "/")
                 {
                     string[] keyvalueattributearr = item.Split("="[0]);
-                    string key = keyvalueattributearr[0].ToString();
-                    string val = keyvalueattributearr[1].ToString();
+                    string key = keyvalueattributearr[0];
+                    string val = keyvalueattributearr[1];
                     // Strips the surrounding quotes. "score=\"120\"" gives key "score" and value
                     // "120". A value containing '=' is cut at that '=', and a piece without '='
                     // throws.
@@ -156,7 +156,6 @@ public class XMLParser
     private static string ProtectValueSpaces(string xmlstring)
     {
         char[] charstring = xmlstring.ToCharArray();
-        xmlstring = null;
         bool valueProtectMode = false;
         for (int i = 0; i < charstring.Length; i++)
         {
@@ -171,8 +170,7 @@ public class XMLParser
                 charstring[i] = spaceProtector;
             }
         }
-        xmlstring = new string(charstring);
-        return xmlstring;
+        return new string(charstring);
     }
 
     private string RemoveItemTag(string xmlstring, string tagstring)
