@@ -60,14 +60,13 @@ public class ScoreEntry : IComparable
 	}
 	
 	public string DumpString () {
-		string s = 
+		return
 			"############ Begin ScoreEntry Dump ################\n"+
 			"---------------------------------------------------\n"+
 			"PlayernName:  \t"+playerName+"\n"+
 			"#GamesPlayed: \t"+gamesPlayed+"\n"+
 			"Score:\t\t \t" +score+ "\n"+
 			"PlayedWhen:   \t"+playedWhen;
-		return s;
 	}
 	
 	public void Dump () {
