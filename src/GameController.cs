@@ -769,11 +769,11 @@ public class GameController: MonoBehaviour
     public void OnPinguCrashed(bool showGrave){
     	// show an eternal memorial
 		if(showGrave){
-			GameObject spomenik = Instantiate(pinguDeathPrefab) as GameObject;
-			tmpVec3 = spomenik.transform.position;
+			GameObject grave = Instantiate(pinguDeathPrefab) as GameObject;
+			tmpVec3 = grave.transform.position;
 			tmpVec3.x = pingu.transform.position.x;
-			spomenik.transform.position = tmpVec3;
-			spomenik.transform.parent = this.perTurnRoot.transform;
+			grave.transform.position = tmpVec3;
+			grave.transform.parent = this.perTurnRoot.transform;
 			pingu.visible = false;
 		}
 		
