@@ -350,8 +350,7 @@ namespace Game.Tests
 	{
 		public GameRulesTests() { TestSetup.FreshEngine(); }
 
-		// The level's time limit counts down in flight (the mended LevelTimeCountDown start) and
-		// running out of it sets the penguin loose.
+		// The level's time limit counts down in flight and running out of it sets the penguin loose.
 		[Fact]
 		public void TimeLimitCountsDownWarnsAndTimesOut()
 		{
@@ -427,7 +426,7 @@ namespace Game.Tests
 		}
 
 		// The yeti grades the hit by the penguin's offset from the hit point (half range 0.25 here):
-		// 0.75 of it is OKAY, 0.85 PRETTY BAD (the mended descending default thresholds), no offset PERFECT.
+		// 0.75 of it is OKAY, 0.85 PRETTY BAD (the default thresholds descend), no offset PERFECT.
 		[Theory]
 		[InlineData(0.1875f, "yeti_hit_ok", false)]
 		[InlineData(-0.2125f, "yeti_hit_bad", false)]

@@ -139,7 +139,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("panel Help", look);
 		}
 
-		// Job 7 (OK quitting: the mended Camera.main)
+		// Job 7
 		[Fact]
 		public void QuitPromptCancelsWithCancelOrEscapeAndOkQuits()
 		{
